@@ -1,0 +1,6 @@
+namespace Data.Responses
+{
+    public class BaseResponse
+    {
+    }
+}

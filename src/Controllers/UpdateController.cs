@@ -114,7 +114,7 @@ namespace Controllers
 
             Helpers.DeleteFilesFromFolder(_path);
             string tempPath = Path.Combine(Helpers.DataPath, "DalmeVan");
-            tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData).Replace("\\", "/"), "DalmeVan");
+            tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments).Replace("\\", "/"), "DalmeVan");
             Helpers.DeleteFilesFromFolder(tempPath);
             
             if (Directory.Exists(tempPath))

@@ -233,7 +233,7 @@ namespace Controllers
         
         private void GetDownloadableSize()
         {
-            var request = new HTTPRequest(new Uri(_downloadURL));
+            var request = _sizeRequest = new HTTPRequest(new Uri(_downloadURL));
             request.OnHeadersReceived += (HTTPRequest httpRequest, HTTPResponse response) =>
             {
                 HTTPRange range = response.GetRange();

@@ -1,6 +1,6 @@
 // Stand-in for the version server and the download host. The version endpoint answers the release
 // in SERVER_DATA/release.json when x-api-key is the local token; the download host zips the folder
-// SERVER_DATA/<version>, over https with a certificate made at start and written to
+// SERVER_DATA/<version>, or sends it as it is when it is a file, over https with a certificate made at start and written to
 // SERVER_DATA/cert.pem.
 using System.IO.Compression;
 using System.Net;
@@ -36,6 +36,7 @@ app.MapGet("/api_core/app_version/", Version);
 app.MapGet("/static/app_files/versions/{version}/StandaloneWindows64/DalmeVanWindows.zip", (string version) =>
 {
     var folder = Path.Combine(data, version);
+    if (File.Exists(folder)) return Results.Bytes(File.ReadAllBytes(folder), "application/zip");
     if (!Directory.Exists(folder)) return Results.NotFound();
     var zip = new MemoryStream();
     ZipFile.CreateFromDirectory(folder, zip, CompressionLevel.Fastest, false);

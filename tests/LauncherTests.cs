@@ -112,20 +112,26 @@ public class LauncherTests
         Assert.DoesNotContain("success", PlayerLoop.Screen);
     }
 
-    [Fact]
-    public void FailedDownloadShowsTryAgainWhichRetries()
+    [Theory]
+    [InlineData("1.4.0", false)]
+    [InlineData("1.6.0", true)]
+    public void FailedDownloadShowsTryAgainWhichRetries(string version, bool corruptArchive)
     {
         using var run = new Run();
         Run.Install("1.0.0");
-        Run.Release("1.4.0", folder: false);
+        Run.Release(version, folder: false);
+        var archive = Path.Combine(Environment.GetEnvironmentVariable("SERVER_DATA"), version);
+        if (corruptArchive) File.WriteAllText(archive, "not a zip");
         run.Start();
         Assert.True(Run.Shows(Skip));
 
         Run.Click("greenButton");
         Assert.True(Run.Shows("greenButtonText: Try Again"));
         Assert.Contains("fail", PlayerLoop.Screen);
+        Assert.NotEqual(version, new Repository().LauncherData.AppVersion);
 
-        Run.Release("1.4.0");
+        File.Delete(archive);
+        Run.Release(version);
         Run.Click("greenButton");
         Assert.True(Run.Shows("greenButtonText: Launch"));
     }

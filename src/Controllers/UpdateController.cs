@@ -138,8 +138,15 @@ namespace Controllers
            
             Observable.Start(() => lzip.decompress_File(zipPath, tempPath, progress))
                 .ObserveOnMainThread()
-                .Subscribe(_ =>
+                .Subscribe(result =>
                 {
+                    if (result != 1)
+                    {
+                        _mainView.SetLoadingActive(false);
+                        _updateView.ShowFail();
+                        return;
+                    }
+
                     Log.Info("Unzip finished - " + _path);
                     _repository.LauncherData.AppVersion = _versionData.Version;
                     _repository.Save();

@@ -110,6 +110,9 @@ public class LauncherTests
         Assert.True(Run.Shows(Skip, 1));
         Assert.Contains("greenButtonText: Update", PlayerLoop.Screen);
         Assert.DoesNotContain("success", PlayerLoop.Screen);
+
+        Run.Click("grayButton");
+        Assert.Equal("1.0.0", Run.Started());
     }
 
     [Theory]

@@ -161,6 +161,8 @@ namespace Views
             {
                 _grayButton.gameObject.SetActive(false);
             }
+
+            _downloading = false;
         }
 
         private void InitViewByData()

@@ -1,7 +1,7 @@
 // Stand-in for the version server and the download host. The version endpoint answers the release
 // in SERVER_DATA/release.json when x-api-key is the local token; the download host zips the folder
-// SERVER_DATA/<version>, or sends it as it is when it is a file, over https with a certificate made at start and written to
-// SERVER_DATA/cert.pem.
+// SERVER_DATA/<version>, or sends it as it is when it is a file, over https with a certificate
+// made at start and written to SERVER_DATA/cert.pem.
 using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;

@@ -80,7 +80,7 @@ namespace Controllers
             MainThreadDispatcher.StartCoroutine(Download());
         }
 
-        private void DeleteDyrecroryWithFiles(string path)
+        private void DeleteDirectoryWithFiles(string path)
         {
             Helpers.DeleteFilesFromFolder(path);
             if (Directory.Exists(path))
@@ -158,13 +158,13 @@ namespace Controllers
 
         private void ClearOldVersionCaches()
         {
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/DalmeVan_APP");
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/HTTPCache");
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/Cookies");
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/RepoFiles");
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/com.unity.addressables");
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/Vuplex.WebView");
-            DeleteDyrecroryWithFiles(Helpers.PersistentDataPath + "/Unity");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/DalmeVan_APP");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/HTTPCache");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/Cookies");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/RepoFiles");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/com.unity.addressables");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/Vuplex.WebView");
+            DeleteDirectoryWithFiles(Helpers.PersistentDataPath + "/Unity");
         }
 
         private IEnumerator Download()
@@ -290,8 +290,8 @@ namespace Controllers
             string[] fileEntries = Directory.GetFiles(targetDirectory);
             foreach (string fileName in fileEntries)
             {
-                string containFodler = fileName.Substring(0, fileName.LastIndexOf(Path.GetFileName(fileName)));
-                int strCount = containFodler.Length - containFodler.LastIndexOf("MacOS");
+                string containFolder = fileName.Substring(0, fileName.LastIndexOf(Path.GetFileName(fileName)));
+                int strCount = containFolder.Length - containFolder.LastIndexOf("MacOS");
                 if (string.IsNullOrEmpty(Path.GetExtension(fileName)) || Path.GetExtension(fileName).Equals(".app") ||
                     strCount == 6)
                 {

@@ -8,11 +8,6 @@ using UniRx;
 using UnityEngine;
 using Views;
 using Zenject;
-using Debug = UnityEngine.Debug;
-using Directory = System.IO.Directory;
-using Environment = System.Environment;
-using File = System.IO.File;
-using Path = System.IO.Path;
 
 namespace Controllers
 {

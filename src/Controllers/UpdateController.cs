@@ -108,8 +108,7 @@ namespace Controllers
             Log.Info("data processing");
 
             Helpers.DeleteFilesFromFolder(_path);
-            string tempPath = Path.Combine(Helpers.DataPath, "DalmeVan");
-            tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments).Replace("\\", "/"), "DalmeVan");
+            string tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments).Replace("\\", "/"), "DalmeVan");
             Helpers.DeleteFilesFromFolder(tempPath);
             
             if (Directory.Exists(tempPath))

@@ -234,7 +234,8 @@ namespace Controllers
         
         private void GetDownloadableSize()
         {
-            var request = _sizeRequest = new HTTPRequest(new Uri(_downloadURL));
+            var request = new HTTPRequest(new Uri(_downloadURL));
+            _sizeRequest = request;
             request.OnHeadersReceived += (HTTPRequest httpRequest, HTTPResponse response) =>
             {
                 HTTPRange range = response.GetRange();
